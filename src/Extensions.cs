@@ -52,7 +52,7 @@ public static class Extensions
 		int j = 0;
 		bool hasFoundItem = false;
 		for(int i = 0; i < original.Length; i++) {
-			if (!EqualityComparer<T>.Default.Equals(itemToRemove, original[i])) {
+			if (hasFoundItem || !EqualityComparer<T>.Default.Equals(itemToRemove, original[i])) {
 				// When j reaches Length-1 with no match seen, the item can only be the last
 				// element; if not, the original is returned.
 				if (!hasFoundItem && j == original.Length - 1) {

@@ -83,7 +83,7 @@ public class StoreCounter : MonoBehaviour
             StoreItem scriptSI = storeItems[i];
             if (scriptSI && itemIsAvailable(scriptSI))
             {
-                if (scriptSI.Type == StoreItem.ItemType.Meter)
+                if (scriptSI.Type == StoreItem.ItemType.PowerUp)
                 {
                     // Meter price is looked up by the saved upgrade level; a cost of 0 counts as
                     // not buyable, such as a fully upgraded meter.
