@@ -55,7 +55,7 @@ public class SherpaPopup : MonoBehaviour
 
         // Grabbing renderer.material here keeps the background's original material so it can be
         // put back once the pop-in ends.
-        Material defaultSherpaMaterial = Sherpa.renderer.material;
+        Material defaultSherpaMaterial = SherpaBackground.renderer.material;
         SherpaBackground.renderer.material = SherpaWhiteMat;
         float from = 0.2f;
         Vector3 toScale = new Vector3(1, 1, 1);
