@@ -53,7 +53,7 @@ public static class Program
 			case "wait":
 				for (int frames = (int)Math.Round(float.Parse(words[1]) / Frame); frames > 1; frames--) EngineHost.Step(Frame);
 				break;
-			case "show": Show(Find(words[1])); return;
+			case "show": Show(Find(string.Join(" ", words.Skip(1)))); return;
 			case "quit": Application.Quit(); return;
 			default: Console.WriteLine("Unknown command: " + words[0]); return;
 		}
@@ -85,6 +85,8 @@ public static class Program
 	{
 		SpriteText text = go.GetComponent<SpriteText>();
 		Console.WriteLine(go.name + ": " + (go.activeInHierarchy ? "active" : "inactive") + " at " + go.transform.position + (text != null ? " " + text.Text : ""));
+		foreach (AudioSource source in go.GetComponents<AudioSource>())
+			Console.WriteLine("  sound " + (source.clip != null ? source.clip.name : "-") + ": " + (source.isPlaying ? "playing" : "stopped"));
 		ShowTexts(go.transform, "");
 	}
 
