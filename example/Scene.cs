@@ -75,7 +75,7 @@ public static class Scene
 		Label(Obj("OptionsPanel", panels), "Options.Title");
 
 		StorePanel storePanel = BuildStore(store);
-		BuildMainMenu(menu, storePanel, listener, audio);
+		BuildMainMenu(menu, storePanel, audio);
 		BuildLevelSelect(levelSelect);
 		BuildStats(stats);
 		GameplayPanel gameplayPanel = BuildGameplay(gameplay);
@@ -96,7 +96,7 @@ public static class Scene
 		BuildSkillz();
 	}
 
-	static void BuildMainMenu(GameObject menu, StorePanel storePanel, GameObject listener, GameObject audio)
+	static void BuildMainMenu(GameObject menu, StorePanel storePanel, GameObject audio)
 	{
 		MainMenuPanel panel = menu.AddComponent<MainMenuPanel>();
 		panel.TopBG = Obj("TopBG", menu, 0, 5);
@@ -123,7 +123,8 @@ public static class Scene
 		upper.appendString = "!";
 		EngineHost.Find("MainMenu.Objectives").AddComponent<ShrinkToFitSpriteText>().MaxWidth = 4f;
 		panel.MusicSources = new AudioSource[4];
-		panel.MusicSources[0] = listener.GetComponent<AudioSource>();
+		// Not the menu source: MainMenuPanel keeps that one at half the music volume.
+		panel.MusicSources[0] = Source(audio, null);
 		panel.MusicSources[1] = audio.GetComponent<AudioSource>();
 		Obj("Sun", menu, 4, 6).AddComponent<RotateTransform>().useRealTime = true;
 

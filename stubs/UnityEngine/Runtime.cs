@@ -190,7 +190,6 @@ namespace UnityEngine
 	/// <summary>Fetches the URL with a real HTTP GET; a coroutine that yields it waits until it is done.</summary>
 	public class WWW
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		volatile bool done;
 		public string url { get; private set; }
 		public string error { get; private set; }
@@ -202,6 +201,8 @@ namespace UnityEngine
 			this.url = url;
 			Task.Run(async () => {
 				try {
+					// A client per request, so it takes HttpClient.DefaultProxy as it is now.
+					using HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 					HttpResponseMessage response = await client.GetAsync(url);
 					text = await response.Content.ReadAsStringAsync();
 					if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
