@@ -51,7 +51,7 @@ public class ModifyTextIf : MonoBehaviour {
 
 	}
 	
-	void onEnable() {
+	void OnEnable() {
 		if(textIsLocKey) {
 			setText();
 			gameObject.SendMessage("OnLocalized", SendMessageOptions.DontRequireReceiver);	

@@ -1,5 +1,5 @@
 // Stand-in for the UI kit's localizer: string tables read from Resources/<language>.txt as
-// "key = value" lines; changing the language tells every object and raises onLanguageChanged.
+// "key = value" lines; changing the language raises onLanguageChanged, then tells every object.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,9 +23,9 @@ public class Localization
 		get { return language; }
 		set {
 			Load(value);
+			if (onLanguageChanged != null) onLanguageChanged();
 			foreach (GameObject go in EngineHost.scene.ToArray())
 				if (go.transform.parent == null) go.BroadcastMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
-			if (onLanguageChanged != null) onLanguageChanged();
 		}
 	}
 
