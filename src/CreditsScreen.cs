@@ -22,6 +22,9 @@ public class CreditsScreen : MonoBehaviour {
 	
 	List<CreditsTitle> creditsTitles = new List<CreditsTitle>();
 	
+	// Real time, as the menus freeze the game's time.
+	private float lastRealTime;
+	
 	// Use this for initialization
 	void Start () {
 		GetCreditsInfoFromXml ();
@@ -32,11 +35,14 @@ public class CreditsScreen : MonoBehaviour {
 	{
 		// start position is below the view because it's quicker than instantiating it wherever it starts.
 		scroller.transform.localPosition = new Vector3(scroller.transform.localPosition.x,ScrollStartY, scroller.transform.localPosition.z);
+		lastRealTime = Time.realtimeSinceStartup;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		scroller.transform.Translate(new Vector3(0f,ScrollSpeed * Time.deltaTime,0f));
+		float realDeltaTime = Time.realtimeSinceStartup - lastRealTime;
+		lastRealTime = Time.realtimeSinceStartup;
+		scroller.transform.Translate(new Vector3(0f,ScrollSpeed * realDeltaTime,0f));
 		// Once the last entry passes y 11 the whole column jumps back and loops.
 		if(lastCredit.transform.position.y > LastCreditRestartY)
 		{

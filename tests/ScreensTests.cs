@@ -113,7 +113,7 @@ public class ScreensTests
 	{
 		Game.Start();
 		Game.Find<CreditsScreen>("CreditsScreen").creditsInfoXml = Resources.Load("TestCredits") as TextAsset;
-		Game.Run("send MainMenuPanel OnPlayNowPressed", "send FacebookManager ShowCreditsScreen");
+		Game.Run("send FacebookManager ShowCreditsScreen");
 		Transform scroller = Game.Find("Scroller").transform;
 		string[] texts = { "Thanks", "Crew", "Ann", "Bo" };
 		float[] ys = { 0, -2.5f, -3.5f, -4.5f };
