@@ -132,7 +132,6 @@ namespace UnityEngine
 			switch (co.wait) {
 				case WaitForSeconds w: return Time.time >= w.until;
 				case WWW www: return www.isDone;
-				case Coroutine other: return other.done;
 				default: return frame > co.frame;
 			}
 		}

@@ -191,14 +191,12 @@ namespace UnityEngine
 	public class WWW
 	{
 		volatile bool done;
-		public string url { get; private set; }
 		public string error { get; private set; }
 		public string text { get; private set; }
 		public bool isDone { get { return done; } }
 
 		public WWW(string url)
 		{
-			this.url = url;
 			Task.Run(async () => {
 				try {
 					// A client per request, so it takes HttpClient.DefaultProxy as it is now.
