@@ -91,7 +91,7 @@ public static class Scene
 		Label(gameOver, "SkillzGameOver.Versus", 0, -4);
 
 		BuildNotification(gameplayPanel);
-		BuildSherpa();
+		storePanel.LevelUpPopup = BuildSherpa();
 		BuildCredits();
 		BuildSkillz();
 	}
@@ -294,7 +294,7 @@ public static class Scene
 		Label(notification.twitterButtonSet.gameObject, "Notification.NoThanks", 1, -2);
 	}
 
-	static void BuildSherpa()
+	static SherpaPopup BuildSherpa()
 	{
 		GameObject root = Obj("SherpaPopup", null, 0, 0, -12);
 		SherpaPopup popup = root.AddComponent<SherpaPopup>();
@@ -305,6 +305,7 @@ public static class Scene
 		popup.SherpaBackground = Mesh(root, "SherpaBackground").gameObject;
 		popup.SherpaWhiteMat = new Material { name = "SherpaWhite" };
 		popup.SherpaClip = Clip("Sherpa");
+		return popup;
 	}
 
 	static void BuildCredits()

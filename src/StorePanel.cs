@@ -7,12 +7,14 @@ using UnityEngine;
 public class StorePanel : MonoBehaviour {
 	
 	public UIScrollList ScrollList;
+	public SherpaPopup LevelUpPopup;
 	
 	// Set before bringing in the store to open it at the first gear item.
 	public static bool IsScrollingToGear = false;
 	
 	private void OnEnable() {
 		StoreItem.GearSelected += OnGearSelected;
+		StoreItem.LevelBought += LevelUpPopup.Show;
 		
 		if (IsScrollingToGear) {
 			IsScrollingToGear = false;
@@ -28,6 +30,7 @@ public class StorePanel : MonoBehaviour {
 	
 	private void OnDisable() {
 		StoreItem.GearSelected -= OnGearSelected;
+		StoreItem.LevelBought -= LevelUpPopup.Show;
 	}
 	
 	private void OnGearSelected(StoreItem.Gear gear) {

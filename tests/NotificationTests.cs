@@ -110,25 +110,26 @@ public class NotificationTests
 	}
 
 	[Fact]
-	public void SherpaPopsInWithAHintAndLevelsUpWhileTimeIsFrozen()
+	public void BuyingALevelPopsInTheSherpaWithAHintAndLevelsUpWhileTimeIsFrozen()
 	{
-		Game.Start("CurrentLevel=5");
+		Game.Start("CurrentLevel=5", "GrubCount=2");
+		Game.Run("send MainMenuPanel OnStorePressed");
 		Assert.Equal(0, Time.timeScale);
 		Transform sherpa = Game.Find("Sherpa").transform;
 		Renderer background = Game.Find<MeshRenderer>("SherpaBackground");
 		Material own = background.material;
-		Game.Run("send SherpaPopup Show");
+		Game.Run("tap LevelUp 0.5");
 		Assert.True(sherpa.localScale.x < 1);
 		Assert.Equal("SherpaWhite", background.material.name);
-		Assert.Equal("4", Game.Text("Level"));
+		Assert.Equal("5", Game.Text("Level"));
 		Assert.StartsWith("Survival tip", Game.Text("Fact"));
 		Game.Run("wait 0.2");
 		Assert.Equal(1, sherpa.localScale.x, 3);
 		Assert.Same(own, background.material);
 		Game.Run("wait 0.45");
-		Assert.Equal("4", Game.Text("Level"));
-		Game.Run("wait 0.1");
 		Assert.Equal("5", Game.Text("Level"));
+		Game.Run("wait 0.1");
+		Assert.Equal("6", Game.Text("Level"));
 		AudioSource sound = Game.Find<AudioSource>("AudioMgr");
 		Assert.Equal("Sherpa", sound.clip.name);
 		Assert.True(sound.isPlaying);
