@@ -212,6 +212,8 @@ public class Eagle : MonoBehaviour {
 	private void OnPlayerDying() {
 		isAttachedToPlayer = false;
 		targetHeight = OffscreenHeight;
+		// A slide's pending return to normal height would pull the dying bird back into view.
+		CancelInvoke("OnExitSlideBox");
 	}
 		
 	private void OnChopperStateChange(Chopper.ChopperState newState) {

@@ -325,8 +325,9 @@ public class F84SkillzManager : MonoBehaviour {
 					assignCharacterByString(pair.Value);
 				}
 				else if (pair.Key.IndexOf("SecondsToMaxAcceleration") != -1) {
-					// float.Parse throws on a non-numeric value, stopping the match start.
-					float customSecondsToMaxAcceleration = float.Parse(pair.Value);
+					// float.Parse throws on a non-numeric value, stopping the match start. The rules
+					// always write a point, whatever the device's locale.
+					float customSecondsToMaxAcceleration = float.Parse(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
 					Debug.Log ("Setting SecondsToMaxAcceleration: " + customSecondsToMaxAcceleration);
 					SecondsToMaxAcceleration = customSecondsToMaxAcceleration;
 				}

@@ -206,7 +206,7 @@ public class LevelSelectPanel : MonoBehaviour
     }
 
     private void OnControllerButtonDown(F84iCadeManager.iCadeState buttonValue) {
-        // Any d-pad direction except DOWN_RIGHT starts a game.
+        // Any d-pad direction starts a game.
         if(buttonValue == F84iCadeManager.iCadeState.D_PAD_CENTER 
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_LEFT
@@ -214,7 +214,8 @@ public class LevelSelectPanel : MonoBehaviour
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP 
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP_LEFT 
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP_RIGHT
-        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_LEFT) {
+        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_LEFT
+        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_RIGHT) {
 
             Debug.Log("LevelSelectPanel.OnControllerButonDown");
             OnPlayPressed();

@@ -286,7 +286,8 @@ public class MainMenuPanel : MonoBehaviour
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP 
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP_LEFT 
         || buttonValue == F84iCadeManager.iCadeState.D_PAD_UP_RIGHT
-        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_LEFT) {
+        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_LEFT
+        || buttonValue == F84iCadeManager.iCadeState.D_PAD_DOWN_RIGHT) {
 
             Debug.Log("MainMenuPanel.OnControllerButonDown");
             UIPanelManager.instance.BringIn("LevelSelectPanel");

@@ -17,6 +17,8 @@ public class MoreCoinsCounter : MonoBehaviour {
 	
 	private long lastPremiumCheckValue = -1;
 	
+	private bool lastRewardsCheckValue;
+	
 	private bool firstRun = true;
 	
 	void OnEnable() {
@@ -35,7 +37,8 @@ public class MoreCoinsCounter : MonoBehaviour {
 		
 		// Only continue if something has changed
 		if (lastCoinCheckValue == GameState.Instance.Coins &&
-			lastPremiumCheckValue == GameState.Instance.GrubCount)
+			lastPremiumCheckValue == GameState.Instance.GrubCount &&
+			lastRewardsCheckValue == VungleManager.instance.hasAvailableRewards())
 		{
 			return;
 		};
@@ -43,6 +46,7 @@ public class MoreCoinsCounter : MonoBehaviour {
 		// Record the new values
 		lastCoinCheckValue = GameState.Instance.Coins;
 		lastPremiumCheckValue = GameState.Instance.GrubCount;
+		lastRewardsCheckValue = VungleManager.instance.hasAvailableRewards();
 		
 		int count = 0;
 		

@@ -58,9 +58,9 @@ public class MainMenuTests
 			Assert.True(Game.Find(panel).activeInHierarchy && !Game.Find("MainMenuPanel").activeInHierarchy, button);
 			Game.Run("send UIPanelManager BringIn MainMenuPanel");
 		}
-		Game.Run("pad D_PAD_DOWN_RIGHT");
+		Game.Run("pad BUTTON_A");
 		Assert.True(Game.Find("MainMenuPanel").activeInHierarchy);
-		Game.Run("pad D_PAD_UP");
+		Game.Run("pad D_PAD_DOWN_RIGHT");
 		Assert.True(Game.Find("LevelSelectPanel").activeInHierarchy);
 		Game.Run("send UIPanelManager BringIn MainMenuPanel");
 		Assert.Contains("Web view: http://www.mobile-title.example/more_games.php", Game.Run("send MainMenuPanel OnMoreGamesPressed"));

@@ -56,7 +56,7 @@ public class ScreensTests
 		Assert.False(Game.Find<AudioSource>("AudioListener").isPlaying);
 		Assert.True(Game.Find("GameplayPanel").activeInHierarchy);
 		Assert.Equal(1, games);
-		Game.Run("send UIPanelManager BringIn LevelSelectPanel", "pad D_PAD_CENTER");
+		Game.Run("send UIPanelManager BringIn LevelSelectPanel", "pad D_PAD_DOWN_RIGHT");
 		Assert.Equal(2, games);
 		Assert.True(Game.Find("GameplayPanel").activeInHierarchy);
 		Game.Run("send UIPanelManager BringIn LevelSelectPanel", "send LevelSelectPanel OnBackPressed");

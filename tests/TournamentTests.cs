@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -74,6 +75,13 @@ public class TournamentTests
 		Assert.True(Skillz.gearAllowed && Skillz.powerUpsAllowed);
 		Assert.Equal(10, Skillz.MegaCoinLevel);
 		Assert.Equal(50f, Skillz.SecondsToMaxAcceleration);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Game.Run(Begin + "{SecondsToMaxAcceleration=40.5}");
+		} finally {
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		}
+		Assert.Equal(40.5f, Skillz.SecondsToMaxAcceleration);
 		Game.Run(Begin + "{Gear Slot 1=SKATEBOARD; Gear Slot 2=GPS; Character=MARS}");
 		Slots(StoreItem.Gear.None, StoreItem.Gear.GPS);
 		Assert.Equal(0, Game.State.CurrentCharacter);

@@ -280,5 +280,10 @@ namespace UnityEngine
 		{
 			EngineHost.invokes.RemoveAll(p => p.owner == this);
 		}
+
+		public void CancelInvoke(string methodName)
+		{
+			EngineHost.invokes.RemoveAll(p => p.owner == this && p.method == methodName);
+		}
 	}
 }
