@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using ProgressIter = System.Collections.IEnumerator;
 
 /// <summary>
 /// Main menu. It freezes time, plays the title music, runs a slide-in intro, and handles rating and
@@ -323,7 +322,7 @@ public class MainMenuPanel : MonoBehaviour
 		GameState.Instance.WriteSaveDataToMemCard();
     }
 	
-	ProgressIter IsAppOutDated( ) {
+	IEnumerator IsAppOutDated( ) {
 		bool AppIsOutDated = false;
 		
 		Debug.Log("checking version");
