@@ -42,14 +42,12 @@ public class F84SkillzManager : MonoBehaviour {
 		}
 	}
 
-	private static Dictionary<string, int> em;
 	public static string SCORE_METRIC {
 		get {
 			return "score";
 		}
 	}
 	
-	private static Dictionary<string, int> en;
 	public static string DISTANCE_METRIC {
 		get {
 			return "distance";
