@@ -72,7 +72,7 @@ public class SherpaPopup : MonoBehaviour
                     });
 
         // Duration is 0.125 seconds.
-        Tween tween = Go.to(Sherpa.transform, 0.25f * 0.5f, tweenConfig);
+        Go.to(Sherpa.transform, 0.25f * 0.5f, tweenConfig);
         
         displayRandomFact();
 
@@ -103,6 +103,6 @@ public class SherpaPopup : MonoBehaviour
                         AudioMgr.Instance.PlayAtVolume(SherpaClip, 1.0f);
                     });
 
-        Tween tween = Go.to(LevelText.transform, 0.175f, tweenConfig);
+        Go.to(LevelText.transform, 0.175f, tweenConfig);
     }
 }
