@@ -400,30 +400,30 @@ public class StoreItem : MonoBehaviour
             case ItemType.Character:
             case ItemType.Gear:
             case ItemType.Flag:
-                float buyB = 0;
-                float buyA = 0;
+                float splitBarZ = 0;
+                float longBarZ = 0;
             
                 // An owned item (counter == 1) brings the long bar forward to z -1 and sends the
                 // split bar back to -50. An unowned item shows the split coin/grub bar at z -2
                 // instead. OnInput reads the -45 threshold from this layout.
                 if (counter == 1)
                 {
-                    buyA = -1;
-                    buyB = -50;
+                    longBarZ = -1;
+                    splitBarZ = -50;
                 }
                 else
                 {
-                    buyA = -50;
-                    buyB = -2;
+                    longBarZ = -50;
+                    splitBarZ = -2;
                 }
                 
                 LongBuyBar.transform.localPosition = new Vector3(LongBuyBar.transform.localPosition.x,
                                                                     LongBuyBar.transform.localPosition.y,
-                                                                    buyA);
+                                                                    longBarZ);
                                                                     
                 SplitBuyBar.transform.localPosition = new Vector3(SplitBuyBar.transform.localPosition.x,
                                                                     SplitBuyBar.transform.localPosition.y,
-                                                                    buyB);
+                                                                    splitBarZ);
             break;
         }
         
@@ -647,7 +647,7 @@ public class StoreItem : MonoBehaviour
                 if (GameState.Instance.CurrentLevel < 75)
                 {
                     float pct = (GameState.Instance.CurrentLevel + 1) / 75.0f;
-                    Cost = 1 + Mathf.RoundToInt(pct * 1.0f);
+                    Cost = 1 + Mathf.RoundToInt(pct);
                     UpgradeText.Text = Localization.instance.Get("StorePanel.PurchaseLevel");
                     // Only a cost of 1 gets the singular label.
                     string grubPlural = (Cost <= 1) ? Localization.instance.Get("Generic.Grub") : Localization.instance.Get("Generic.Grubs");
@@ -693,7 +693,7 @@ public class StoreItem : MonoBehaviour
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
         {
             //determine if we have two buttons and if we used the left or Right button
-            bool whichButtonWasUsed = true; // true is coins, false is grubs
+            bool payWithCoins = true;
             
             // Taps are split by the ray origin's x. Above 0.3 and below 0.86 is the middle band.
             // When a split bar exists but sits at z -2 or deeper (above -45), that band is
@@ -714,7 +714,7 @@ public class StoreItem : MonoBehaviour
             // Without one, every tap pays with coins.
             if (ptr.ray.origin.x > 0.86 && SplitBuyBar != null)
             {
-                whichButtonWasUsed = false;
+                payWithCoins = false;
             }
             
             switch (Type)
@@ -742,16 +742,16 @@ public class StoreItem : MonoBehaviour
 								case GameState.SaveKey.CoinValueLevel: GameState.Instance.CoinValueLevel = counter; break;
 							}
 							
-		                    int loopCount = fillPositions.Length;
-				            if (counter == loopCount)
+		                    int maxLevel = fillPositions.Length;
+				            if (counter == maxLevel)
 				            {
 								F84GameCenterBinding.ReportAchievement("com.lanvadex.survivalrun.Upgrade0", 1.0f);
 								GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.Upgrade0, true);
 	  
-	                            if (GameState.Instance.MegaCoinLevel == loopCount && 
-	                                GameState.Instance.CoinMagnetLevel == loopCount && 
-	                                GameState.Instance.BoostLevel == loopCount &&
-	                                GameState.Instance.CoinValueLevel == loopCount)
+	                            if (GameState.Instance.MegaCoinLevel == maxLevel && 
+	                                GameState.Instance.CoinMagnetLevel == maxLevel && 
+	                                GameState.Instance.BoostLevel == maxLevel &&
+	                                GameState.Instance.CoinValueLevel == maxLevel)
 	                            {
 				                    F84GameCenterBinding.ReportAchievement("com.lanvadex.survivalrun.Upgrade1", 1.0f);
 								    GameState.Instance.SetIsObjectiveEarned(GameState.SaveKey.Upgrade1, true);
@@ -777,12 +777,12 @@ public class StoreItem : MonoBehaviour
 
                 
                 case ItemType.Utility:
-                    buyItem(whichButtonWasUsed);
+                    buyItem(payWithCoins);
                 break;
                 
                 case ItemType.Character:
                     if (counter == 0){
-                        buyItem(whichButtonWasUsed);
+                        buyItem(payWithCoins);
                     }
                     else
                     {
@@ -840,7 +840,7 @@ public class StoreItem : MonoBehaviour
                         }
                         else
                         {
-                            buyItem(whichButtonWasUsed);
+                            buyItem(payWithCoins);
                         }
                     }
                     else
@@ -855,7 +855,7 @@ public class StoreItem : MonoBehaviour
                 case ItemType.Flag:
                     if (counter == 0)
                     {
-                        buyItem(whichButtonWasUsed);
+                        buyItem(payWithCoins);
                     }
                     else
                     {
@@ -942,7 +942,7 @@ public class StoreItem : MonoBehaviour
     
     public bool buyItem(bool _withCoins, int _forPrice)
     {
-      bool r = false;
+      bool bought = false;
         if (_withCoins == false)
         {
             if (GameState.Instance.GrubCount >= _forPrice)
@@ -966,7 +966,7 @@ public class StoreItem : MonoBehaviour
                 
                 AudioMgr.Instance.PlayAtVolume( SndGrubBuy, 1.0f );
                 
-                r = true;
+                bought = true;
             }
             else
             {
@@ -995,7 +995,7 @@ public class StoreItem : MonoBehaviour
                     
                 AudioMgr.Instance.PlayAtVolume( SndBuy, 1.0f );
                 
-                r = true;
+                bought = true;
             }
             else
             {
@@ -1003,7 +1003,7 @@ public class StoreItem : MonoBehaviour
             }
         }
         
-        if (r)
+        if (bought)
         {
             switch(Type)
             {
@@ -1085,7 +1085,7 @@ public class StoreItem : MonoBehaviour
             FireEventItemChanged();
         }
         
-        return r;
+        return bought;
     } 
     
     //
