@@ -57,10 +57,10 @@ public class CreditsScreen : MonoBehaviour {
 		XmlReader xmlReader = XmlReader.Create(new StringReader(xmlString));
 		while (xmlReader.Read()) {
             if ((xmlReader.NodeType == XmlNodeType.Element) && (xmlReader.LocalName == "title")) {
-				CreditsTitle t = new CreditsTitle();
+				CreditsTitle title = new CreditsTitle();
 				string titleName= xmlReader.GetAttribute("value");
-				t.name = titleName;
-				Debug.Log(t.name);
+				title.name = titleName;
+				Debug.Log(title.name);
 				// Entries are read only as descendants of their title; a title without entries is
 				// still kept.
 				if(xmlReader.ReadToDescendant("entry"))
@@ -69,12 +69,12 @@ public class CreditsScreen : MonoBehaviour {
 						CreditsEntry entry = new CreditsEntry();
 						entry.name = xmlReader.GetAttribute("name");
 						Debug.Log(entry.name);
-						t.creditsEntries.Add(entry);
+						title.creditsEntries.Add(entry);
 					} while(xmlReader.ReadToNextSibling("entry"));
 					
 				}
 				
-				creditsTitles.Add(t);
+				creditsTitles.Add(title);
             }
         }
 	}
@@ -99,7 +99,7 @@ public class CreditsScreen : MonoBehaviour {
 			{
 				// Each entry sits one unit under the previous line; after a title's entries a 2.5
 				// gap comes before the next title.
-				yPosition ++;
+				yPosition += EntrySpacing;
 				CreditsEntry entry = title.creditsEntries[j];
 										
 				GameObject creditsEntryObj = (GameObject)Instantiate(entryGameObject);
