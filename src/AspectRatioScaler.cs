@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class AspectRatioScaler : MonoBehaviour {
 	
-	private const float ReferenceAspectRatio = 0.6666667f;
+	public const float ReferenceAspectRatio = 0.6666667f;
 	
 	public void ApplyModifications() {
-		float aspectRatio = (float)Screen.width / (float)Screen.height;
+		float aspectRatio = (float)Screen.width / Screen.height;
 		Vector3 pos = transform.localPosition;
 		pos.x = pos.x * (aspectRatio / ReferenceAspectRatio);
 		transform.localPosition = pos;

@@ -15,10 +15,10 @@ public class Scrollbar : MonoBehaviour
 
         // Scales the parent's x offset by screen shape relative to a 2:3 portrait reference; at
         // 9:16 (0.5625) x shrinks to about 84%.
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         
         Vector3 pos = scrollbarTransform.parent.localPosition;
-        pos.x = pos.x * (aspectRatio / 0.6666667f);
+        pos.x = pos.x * (aspectRatio / AspectRatioScaler.ReferenceAspectRatio);
         initialPosition = pos;
         scrollbarTransform.parent.localPosition = pos;
     }
