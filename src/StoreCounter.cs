@@ -128,7 +128,7 @@ public class StoreCounter : MonoBehaviour
             case StoreItem.ItemType.PowerUp:
             {
                 // A power-up saved at level 10 counts as fully upgraded and is not offered.
-                return GameState.Instance.GetInt(_item.SaveKey) == 10 ? false : true;
+                return GameState.Instance.GetInt(_item.SaveKey) != 10;
             }
             case StoreItem.ItemType.Utility:
                 return true;
