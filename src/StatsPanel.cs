@@ -113,7 +113,7 @@ public class StatsPanel : MonoBehaviour
 
         GryllsGameObject.transform.position = gryllPos;
 
-        AspectRatioScaler aspectRatioGryll = (AspectRatioScaler)GryllsGameObject.GetComponent(typeof(AspectRatioScaler));
+        AspectRatioScaler aspectRatioGryll = GryllsGameObject.GetComponent<AspectRatioScaler>();
         if (aspectRatioGryll)
         {
             aspectRatioGryll.ApplyModifications();
