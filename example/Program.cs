@@ -37,7 +37,6 @@ public static class Program
 	public static void Run(string line)
 	{
 		string[] words = line.Split(' ');
-		string rest = words.Length > 2 ? string.Join(" ", words.Skip(2)) : null;
 		switch (words[0]) {
 			case "send": Send(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null); break;
 			case "tap": Find(words[1]).GetComponentInChildren<UIActionBtn>().Tap(float.Parse(words[2])); break;
